@@ -1,0 +1,9 @@
+using DocScanner.Utils;
+
+namespace DocScanner.Utils
+{
+    public interface ICrossAutofillManager
+    {
+        void Commit();
+    }
+}

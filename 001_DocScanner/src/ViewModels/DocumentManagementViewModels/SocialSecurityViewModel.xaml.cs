@@ -1,0 +1,37 @@
+using MvvmHelpers;
+using System;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace DocScanner.ViewModels.DocumentManagementViewModels
+{
+    /// <summary>
+    /// Shows the social-security documents page for one company. WebUrl is derived from Company.
+    /// </summary>
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public class SocialSecurityViewModel : BaseViewModel
+    {
+        public string Company
+        {
+            get { return _company; }
+            // Company must be a key in App.User.Companies. The multisite_code parameter is added
+            // only when MultisiteId has a value.
+            set { SetProperty(ref _company, value); IsBusy = true; _title = App.User.Companies[_company]; App.Service.InsertToken(App.User.Token); WebUrl = App.User.MultisiteId.HasValue ? String.Format(App.Service.RestUrlWebView, "/mobile/documents/siltra?token=" + App.User.Token + "&multisite_code=" + App.User.MultisiteId.Value.ToString() + "&Company_id=" + Company) : String.Format(App.Service.RestUrlWebView, "/mobile/documents/siltra?token=" + App.User.Token + "&Company_id=" + Company); }
+        }
+
+        public SocialSecurityViewModel()
+        {
+            App.Service.InsertToken(App.User.Token);
+        }
+
+        public string WebUrl
+        {
+            get { return _weburl; }
+            set { SetProperty(ref _weburl, value); IsBusy = true; }
+        }
+
+        private string _company;
+        private string _weburl;
+        private string _title;
+    }
+}

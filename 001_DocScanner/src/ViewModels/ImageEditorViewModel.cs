@@ -1,0 +1,29 @@
+using System;
+using System.Windows.Input;
+using System.Threading.Tasks;
+using MvvmHelpers;
+using MvvmHelpers.Commands;
+using Xamarin.Forms;
+
+namespace DocScanner.ViewModels
+{
+	public class ImageEditorViewModel : BaseViewModel
+	{
+        public ICommand GoBack { get; set; }
+
+        public ImageEditorViewModel()
+		{
+            GoBack = new AsyncCommand<string>(GBACK);
+        }
+
+        /// <summary>
+        /// param is appended right after "..", so "" goes back one page and "/x" goes back and then
+        /// on to route x.
+        /// </summary>
+        public async Task GBACK(string param = "")
+        {
+            await Shell.Current.GoToAsync(".." + param);
+        }
+
+    }
+}

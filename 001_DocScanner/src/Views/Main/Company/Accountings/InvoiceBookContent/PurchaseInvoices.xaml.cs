@@ -1,0 +1,64 @@
+using DocScanner.Utils;
+using DocScanner.ViewModels.AccountingViewModels.InvoiceBookViewModels;
+using DocScanner.ViewModels.CommonViewModels;
+using System;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace DocScanner.Views.Main.Company.Accountings.InvoiceBookContent
+{
+	[QueryProperty(nameof(Company), nameof(Company))]
+	[XamlCompilation(XamlCompilationOptions.Compile)]
+	public partial class PurchaseInvoices : ContentPage
+	{
+		private WebViewConfig _webviewconfig;
+
+		public string Company
+		{
+			set
+			{
+				var selfViewModel = BindingContext as PurchaseInvoicesViewModel;
+				// The view model gets the unescaped company value, but the Companies lookup on the
+				// next line uses the raw query value as its key.
+				selfViewModel.Company = Uri.UnescapeDataString(value);
+				Title = App.User.Companies[value];
+				SetWebView(value);
+			}
+		}
+		protected void webOnNavigating(object sender, WebNavigatingEventArgs e)
+		{
+			// Any URL containing "download" opens in the system browser, and cancelling keeps the
+			// web view on the current page.
+			if (e.Url.Contains("download"))
+			{
+				Device.OpenUri(new Uri(e.Url));
+				e.Cancel = true;
+			}
+		}
+		public PurchaseInvoices()
+		{
+			InitializeComponent();
+		}
+
+		private async void WebView_OnNavigated(object sender, WebNavigatedEventArgs e)
+		{
+			var webview = sender as WebView;
+			var html = await webview.EvaluateJavaScriptAsync("document.body.innerHTML");
+
+			// Only a body that is exactly "Forbidden" counts as an expired session.
+			if (html == "Forbidden")
+			{
+				_ = DisplayAlert(Properties.Resources.Alert, Properties.Resources.SessionExpired, Properties.Resources.OK);
+				// The alert and the navigation are not awaited, so the route change starts while
+				// the alert is still showing; "//" makes it an absolute Shell route.
+				_ = Shell.Current.GoToAsync($"//login");
+			}
+		}
+
+		private void SetWebView(string company)
+		{
+			var partUrl = "/mobile/accounting/invoices-book/purchase-invoices";
+			var finalUrl = string.Format(App.Service.RestUrlWebView, partUrl);
+		}
+	}
+}
