@@ -9,5 +9,17 @@ namespace DALVEZO.Android
 		{
 			global::Android.Runtime.ResourceIdManager.UpdateIdValues();
 		}
+
+		public partial class Style {
+
+			static Style ()
+			{
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues ();
+			}
+
+			private Style ()
+			{
+			}
+		}
 	}
 }

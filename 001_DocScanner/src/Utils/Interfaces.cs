@@ -1,4 +1,3 @@
-using Plugin.Fingerprint.Abstractions;
 using System.IO;
 
 namespace DocScanner.Utils

@@ -130,8 +130,8 @@ namespace DocScanner.ViewModels
 
         public SettingsViewModel()
         {
-            GoToSettingsCommand = new Command(GoToSettingsApple);
-            GoToReportCommand = new Command(GoToReport);
+            GoToSettingsCommand = new Xamarin.Forms.Command(GoToSettingsApple);
+            GoToReportCommand = new Xamarin.Forms.Command(GoToReport);
             
             Version = AppInfo.Version.ToString();
             RuntimePlatform = DeviceInfo.Platform + " " + DeviceInfo.VersionString;

@@ -17,7 +17,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Telerik.XamarinForms.PdfViewer;
 using Telerik.XamarinForms.PdfViewer.Annotations;
-using Telerik.XamarinForms.PdfViewer.Data;
 using Telerik.Windows.Documents.Fixed.Model.Actions;
 
 namespace DocScanner.Views.Main.Company

@@ -12,8 +12,6 @@ using PdfSharp.Drawing;
 using PdfSharp.Pdf;
 using Telerik.Windows.Documents.Fixed.FormatProviders.Pdf;
 using Telerik.Windows.Documents.Fixed.Model;
-using Telerik.Windows.Documents.Fixed.Model.Editing;
-using Telerik.XamarinForms.DataControls.ListView;
 using Telerik.XamarinForms.ImageEditor;
 using Xamarin.Essentials;
 using Xamarin.Forms;

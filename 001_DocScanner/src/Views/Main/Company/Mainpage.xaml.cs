@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using DocScanner.Views.Main.Company;
-using DocScanner.Views.Main.Worker;
-using DocScanner.Widgets.Components.Utils.Texts;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

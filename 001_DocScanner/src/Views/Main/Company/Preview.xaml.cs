@@ -53,7 +53,7 @@ namespace DocScanner.Views.Main.Company
             // anything and closes.
             if (_file == null)
             {
-                await Shell.Current.DisplayAlert(Resources.Error, Resources.ErrorGettingFile, Resources.OK);
+                await Shell.Current.DisplayAlert(Properties.Resources.Error, Properties.Resources.ErrorGettingFile, Properties.Resources.OK);
                 await Shell.Current.Navigation.PopAsync();
                 return;
             }
@@ -133,7 +133,7 @@ namespace DocScanner.Views.Main.Company
                         }
                         else
                         {
-                            Error.Text = Resources.NotSupportedFile;
+                            Error.Text = Properties.Resources.NotSupportedFile;
 
                             Error.IsEnabled = true;
 
@@ -156,7 +156,7 @@ namespace DocScanner.Views.Main.Company
                     }
                 });
 
-                await Shell.Current.DisplayAlert(Resources.Error, Resources.ErrorGettingFile, Resources.OK);
+                await Shell.Current.DisplayAlert(Properties.Resources.Error, Properties.Resources.ErrorGettingFile, Properties.Resources.OK);
                 await Shell.Current.Navigation.PopAsync();
             }
         }
@@ -175,7 +175,7 @@ namespace DocScanner.Views.Main.Company
             // after the user agrees.
             e.Handled = true;
 
-            Shell.Current.DisplayAlert(Resources.Alert, Resources.FollowLink, Resources.OK, Resources.No)
+            Shell.Current.DisplayAlert(Properties.Resources.Alert, Properties.Resources.FollowLink, Properties.Resources.OK, Properties.Resources.No)
                 .ContinueWith(t =>
                 {
                     // Only a completed dialog answered OK opens the link; the launch is sent back
@@ -196,7 +196,7 @@ namespace DocScanner.Views.Main.Company
             // an error.
             if (_filePath == null)
             {
-                Shell.Current.DisplayAlert(Resources.Error, Resources.ErrorSharingFile, Resources.OK);
+                Shell.Current.DisplayAlert(Properties.Resources.Error, Properties.Resources.ErrorSharingFile, Properties.Resources.OK);
                 return;
             }
 

@@ -46,7 +46,7 @@ namespace DocScanner.Views.Main.Company
 
             if( _file is null )
             {
-                await Shell.Current.DisplayAlert( Resources.Error, Resources.ErrorGettingFile, Resources.OK );
+                await Shell.Current.DisplayAlert( Properties.Resources.Error, Properties.Resources.ErrorGettingFile, Properties.Resources.OK );
                 await Shell.Current.Navigation.PopAsync();
                 return;
             }
@@ -79,7 +79,7 @@ namespace DocScanner.Views.Main.Company
             catch( Exception ex )
             {
                 Microsoft.AppCenter.Crashes.Crashes.TrackError( ex, new Dictionary<string, string> {{"Category", nameof( ObtainFile )}} );
-                await Shell.Current.DisplayAlert( Resources.Error, Resources.ErrorGettingFile, Resources.OK );
+                await Shell.Current.DisplayAlert( Properties.Resources.Error, Properties.Resources.ErrorGettingFile, Properties.Resources.OK );
                 await Shell.Current.Navigation.PopAsync();
             }
         }
@@ -97,7 +97,7 @@ namespace DocScanner.Views.Main.Company
             // confirms.
             e.Handled = true;
 
-            Shell.Current.DisplayAlert( Resources.Alert, Resources.FollowLink, Resources.OK, Resources.No ).
+            Shell.Current.DisplayAlert( Properties.Resources.Alert, Properties.Resources.FollowLink, Properties.Resources.OK, Properties.Resources.No ).
                   ContinueWith( t =>
                   {
                       // A faulted or cancelled alert counts as a refusal; only an explicit OK

@@ -48,7 +48,7 @@ namespace DocScanner.Views.Main.Company
 
             if (response == "Forbidden")
             {
-                DisplayAlert(Resources.Alert, Resources.SessionExpired, Resources.OK);
+                DisplayAlert(Properties.Resources.Alert, Properties.Resources.SessionExpired, Properties.Resources.OK);
                 Shell.Current.GoToAsync("//login");
             }
         }

@@ -1,6 +1,5 @@
 using System;
 using DocScanner.Properties;
-using DocScanner.Services;
 using DocScanner.Utils;
 using DocScanner.ViewModels.LaborsViewModel;
 using Xamarin.Forms;
@@ -51,7 +50,7 @@ namespace DocScanner.Views.Main.Company.Labors
 
             if (response == "Forbidden")
             {
-                DisplayAlert(Resources.Alert, Resources.SessionExpired, Resources.OK);
+                DisplayAlert(Properties.Resources.Alert, Properties.Resources.SessionExpired, Properties.Resources.OK);
                 Shell.Current.GoToAsync("//login");
             }
         }

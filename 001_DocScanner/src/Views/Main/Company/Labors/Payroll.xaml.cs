@@ -1,7 +1,6 @@
 using DocScanner.Utils;
 using System;
 using System.Linq;
-using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,6 +1,5 @@
 using DocScanner.Utils;
 using DocScanner.ViewModels.AccountingViewModels.InvoiceBookViewModels;
-using DocScanner.ViewModels.CommonViewModels;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
