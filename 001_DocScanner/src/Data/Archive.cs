@@ -24,6 +24,9 @@ namespace DocScanner.Data
 
     public class Archive
     {
+        // A null id lets SQLite number the rows from 1 again after DeleteAllPDFs.
+        [SQLite.PrimaryKey]
+        public int? Id { get; set; }
         public string FileName { get; set; } = string.Empty;
         public string Dir { get; set; } = string.Empty;
         public byte[] ByteArray { get; set; }

@@ -44,6 +44,8 @@ namespace DocScanner.Views
             Routing.RegisterRoute("documents/preview", typeof(Preview));
             Routing.RegisterRoute("previewPDF", typeof(PreviewPDF));
             Routing.RegisterRoute("documents/filter", typeof(Filters));
+            Routing.RegisterRoute("mainpage/preview", typeof(Preview));
+            Routing.RegisterRoute("mainpage/filter", typeof(Filters));
 
             Routing.RegisterRoute("accounting", typeof(Accounting));
             Routing.RegisterRoute("dmanagement", typeof(DocumentManagement));

@@ -1,3 +1,4 @@
+using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -20,6 +21,8 @@ namespace DocScanner.Views.Login
             App.Service.Clear();
             App.Database.Clear();
             App.User = null;
+            // Shell keeps the main tab's page stack: the next login starts at the company selector.
+            Shell.Current.Items.First(item => item.Route == "main").CurrentItem.Navigation.PopToRootAsync(false);
         }
     }
 }

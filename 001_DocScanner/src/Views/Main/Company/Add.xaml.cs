@@ -78,6 +78,8 @@ namespace DocScanner.Views.Main.Company
             get => _company;
             set
             {
+                // Shell applies the query again when the page shows after "..": fill the pickers once.
+                if (_company == Uri.UnescapeDataString(value)) return;
                 _company = Uri.UnescapeDataString(value);
                 // Offers next year, this year and the eight years before it, newest first. In 2024
                 // that is 2025 down to 2016.
@@ -425,8 +427,6 @@ namespace DocScanner.Views.Main.Company
 
                 _pdf = new List<Archive>();
                 _pdf = sql.GetPDF();
-
-                _pdf.Add(_tempPdf);
 
                 // The upload sends the form fields together with every stored archive record
                 // collected above.
