@@ -32,7 +32,14 @@ namespace Xamarin.Essentials
 
     public static class MainThread
     {
-        public static void BeginInvokeOnMainThread(Action action) => Xamarin.Forms.Device.BeginInvokeOnMainThread(action);
+        /// <summary>Runs the action at once on the main thread, else queues it there.</summary>
+        public static void BeginInvokeOnMainThread(Action action)
+        {
+            if (Xamarin.Forms.Device.IsInvokeRequired)
+                Xamarin.Forms.Device.BeginInvokeOnMainThread(action);
+            else
+                action();
+        }
     }
 
     public readonly struct DevicePlatform : IEquatable<DevicePlatform>
