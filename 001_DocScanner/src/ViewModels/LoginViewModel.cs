@@ -56,7 +56,6 @@ namespace DocScanner.ViewModels
                 App.User = response.Data;
                 App.Service.InsertToken(App.User.Token);
                 Functions.RegisterForNotifications(App.User.CompanyId.ToString());
-                User.Password = null;
 
                 if (!App.User.PrivacyPolicy)
                     await Shell.Current.GoToAsync("//privacy-policy");
