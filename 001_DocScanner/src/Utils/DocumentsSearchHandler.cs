@@ -42,7 +42,7 @@ namespace DocScanner.Utils
             MainThread.BeginInvokeOnMainThread(async () =>
             {
                 // The item must be a Data.Document; any other type throws InvalidCastException.
-                await Shell.Current.GoToAsync($"documents/preview?Id={((Data.Document)item).Id}");
+                await Shell.Current.GoToAsync($"preview?Id={((Data.Document)item).Id}");
             });
         }
     }
