@@ -35,16 +35,16 @@ namespace DocScanner.Tests
             s.Do($"files {Pdf(s, "uno.pdf", 1)}");
             s.Do($"answer {Resources.Picker}");
             s.Do("answer");
-            // A second preparation replaces the first one, and is record 1 again.
+            // A second preparation, from the gallery, replaces the first one and is record 1 again.
             s.Tap("Button: Añadir");
             s.Do("answer"); // the editor's notice that a PDF is already prepared
-            s.Do($"files {Pdf(s, "informe.pdf", 3)}");
-            s.Do($"answer {Resources.Picker}");
-            s.Do("answer");
+            s.Do($"files {Png(s)} {Png(s)}");
+            s.Do($"answer {Resources.LibraryPhoto}");
+            s.Do("answer galeria");
             s.Tap("Button: Ver PDF");
-            Assert.StartsWith("== informe.pdf ==", s.Screen);
+            Assert.StartsWith("== galeria.pdf ==", s.Screen);
             Assert.Contains("PdfViewer: bytes", s.Screen);
-            Assert.Contains("3 pages", s.Screen);
+            Assert.Contains("2 pages", s.Screen);
         }
 
         [Fact]
@@ -161,11 +161,16 @@ namespace DocScanner.Tests
 
         private static void Photo(Session s)
         {
+            s.Do($"files {Png(s)}");
+            s.Do($"answer {Resources.TakePhoto}");
+        }
+
+        private static string Png(Session s)
+        {
             var png = Path.Combine(s.Dir, "photo.png");
             using (var bitmap = new SKBitmap(40, 60))
                 File.WriteAllBytes(png, bitmap.Encode(SKEncodedImageFormat.Png, 100).ToArray());
-            s.Do($"files {png}");
-            s.Do($"answer {Resources.TakePhoto}");
+            return png;
         }
 
         private static string Pdf(Session s, string name, int pages)
