@@ -77,7 +77,7 @@ namespace Phone
         public DocScanner.App App { get; private set; }
 
         /// <summary>How long the UI loop must stay quiet (nothing queued, nothing pending) to count as idle.</summary>
-        public int QuietMs { get; set; } = 150;
+        public int QuietMs { get; set; } = 300;
 
         /// <summary>The longest a command waits for the app to become idle.</summary>
         public int SettleCapMs { get; set; } = 15000;
