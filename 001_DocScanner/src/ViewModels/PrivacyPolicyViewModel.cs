@@ -34,7 +34,7 @@ namespace DocScanner.ViewModels
         /// </summary>
         private static async Task Deny()
         {
-            await Shell.Current.DisplayAlert(Resources.Error, Resources.PrivacyPolicyError, Resources.OK);
+            await Shell.Current.DisplayAlert(Resources.Error, Resources.AcceptPrivacyError, Resources.OK);
             await Shell.Current.GoToAsync("//login");
 
             Analytics.TrackEvent("PrivacyPolicyDeny");
@@ -64,7 +64,7 @@ namespace DocScanner.ViewModels
                         return;
                     }
 
-                    await Shell.Current.DisplayAlert(Resources.Error, Resources.AcceptPrivacyError, Resources.OK);
+                    await Shell.Current.DisplayAlert(Resources.Error, Resources.PrivacyPolicyError, Resources.OK);
                     return;
                 }
                 
