@@ -140,6 +140,7 @@ namespace DocScanner.ViewModels
                             App.User.Companies = response.Data;
                             Companies.AddRange(response.Data);
                         }
+                        await GetList();
                     }
                     else if (response.Code == 2)
                     {

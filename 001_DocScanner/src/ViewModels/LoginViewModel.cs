@@ -54,6 +54,8 @@ namespace DocScanner.ViewModels
                 }
 
                 App.User = response.Data;
+                User.Password = null;
+                OnPropertyChanged(nameof(User));
                 App.Service.InsertToken(App.User.Token);
                 Functions.RegisterForNotifications(App.User.CompanyId.ToString());
 
