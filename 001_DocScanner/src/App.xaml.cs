@@ -1,6 +1,7 @@
 using DocScanner.Data;
 using DocScanner.Utils;
 using DocScanner.Views;
+using Microsoft.AppCenter.Analytics;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -30,6 +31,7 @@ namespace DocScanner
         protected override void OnStart()
         {
             Connectivity.ConnectivityChanged += ConnectivityStatus.NotifyOnConnectivityChanges;
+            Analytics.SetEnabledAsync(Preferences.Get("stats", true));
         }
     }
 }

@@ -1,9 +1,11 @@
 // Stand-in for the App Center SDK's Crashes and Analytics: each report is appended to
 // appcenter.log in the app data folder and printed, instead of being sent to the service.
+// While analytics are disabled, events are not recorded.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Xamarin.Essentials;
 
 namespace Microsoft.AppCenter
@@ -33,7 +35,18 @@ namespace Microsoft.AppCenter.Analytics
 {
     public static class Analytics
     {
-        public static void TrackEvent(string name, IDictionary<string, string> properties = null) =>
-            Log.Write("event", name, properties);
+        static bool _enabled = true;
+
+        public static Task SetEnabledAsync(bool enabled)
+        {
+            _enabled = enabled;
+            return Task.CompletedTask;
+        }
+
+        public static void TrackEvent(string name, IDictionary<string, string> properties = null)
+        {
+            if (_enabled)
+                Log.Write("event", name, properties);
+        }
     }
 }

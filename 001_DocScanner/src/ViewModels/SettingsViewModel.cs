@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Threading;
 using System.Windows.Input;
 using DocScanner.Properties;
+using Microsoft.AppCenter.Analytics;
 using MvvmHelpers;
 using MvvmHelpers.Commands;
 using Xamarin.Essentials;
@@ -71,6 +72,7 @@ namespace DocScanner.ViewModels
                 // matches.
                 if (Preferences.Get("stats", true) == value) return;
                 Preferences.Set("stats", value);
+                Analytics.SetEnabledAsync(value);
                 OnPropertyChanged();
             }
         }
