@@ -50,6 +50,7 @@ namespace DocScanner.Tests
             s.Tap("Documentos contables");
             s.Do("go //login");
             Assert.Null(App.User);
+            Assert.Contains("Entry \"Contraseña\": \"\"", s.Screen);
             s.Login("22222222J", "Worker-2026");
             Assert.StartsWith(Selector, s.Screen);
             Assert.Contains("1. Talleres Ejemplo SL", s.Screen);
@@ -57,6 +58,10 @@ namespace DocScanner.Tests
             s.Tap("Cerrar sesión");
             Assert.StartsWith("== Entrar ==", s.Screen);
             Assert.Empty(App.Database.ListAllCategories());
+            s.Login("11111111H", "Admin-2026");
+            s.Do($"select {s.N("CollectionView")} 1");
+            s.Do("tab 3");
+            Assert.Contains("items: Tickets de gastos | Facturas de compra", s.Screen);
         }
 
         [Fact]
@@ -105,6 +110,7 @@ namespace DocScanner.Tests
             s.Login("44444444A", "Privacy-2026");
             Assert.StartsWith("== Política de Privacidad ==", s.Screen);
             s.Tap("Button: Rechazar");
+            Assert.Contains("\"No has aceptado las condiciones de privacidad\"", s.Screen);
             s.Do("answer OK");
             Assert.StartsWith("== Entrar ==", s.Screen);
             s.Login("44444444A", "Privacy-2026");
@@ -162,7 +168,17 @@ namespace DocScanner.Tests
         [Fact]
         public void SettingsKeepTheirValuesAcrossARestartAndTheLanguageGoesInTheHeader()
         {
-            using var s = new Session();
+            using var s = new Session(Session.Licence("11111111H", 1));
+            bool PreviewTracked()
+            {
+                s.Do($"select {s.N("CollectionView")} 1");
+                s.Do("tab 2");
+                s.Tap("IconFolderTree");
+                s.Do($"expand {s.N("Tickets de gastos")}");
+                s.Do($"open {s.N("ticket-combustible.png")}");
+                var log = Path.Combine(s.Dir, "phone", "appcenter.log");
+                return File.Exists(log) && File.ReadAllText(log).Contains("event Preview");
+            }
             s.Login("11111111H", "Admin-2026");
             s.Tap("Toolbar: Configuración");
             Assert.Contains("Label: 1.0.0", s.Screen);
@@ -175,11 +191,14 @@ namespace DocScanner.Tests
             s.Do("pull");
             var client = (HttpClient)typeof(RestService).GetField("_client", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(App.Service);
             Assert.Equal("en", client.DefaultRequestHeaders.GetValues("language").Single());
+            Assert.False(PreviewTracked());
             s.Restart();
             s.Login("11111111H", "Admin-2026");
             s.Tap("Toolbar: Configuración");
             Assert.Contains("\"English\" selected", s.Screen);
             Assert.Contains("CheckBox: [ ]", s.Screen);
+            s.Do("back");
+            Assert.False(PreviewTracked());
         }
 
         [Fact]
