@@ -162,11 +162,11 @@ namespace DocScanner.Tests
             s.Tap("Toolbar: Filtrar");
             s.Do($"pick {s.N("Picker \"Estado\"")} incluir procesados");
             s.Tap("Button: Filtrar");
-            s.Do("pull");
             s.Do($"expand {s.N("Nóminas")}");
             s.Do($"open {s.N("nomina-cerrada.pdf")}");
             Assert.Contains("PdfViewer:", s.Screen);
             s.Do("back");
+            s.Do($"expand {s.N("Nóminas")}");
             s.Do("search pendiente");
             s.Do("choose 1");
             Assert.StartsWith("== nomina-pendiente.pdf ==", s.Screen);

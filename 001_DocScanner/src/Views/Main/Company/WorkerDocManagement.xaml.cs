@@ -28,5 +28,15 @@ namespace DocScanner.Views.Main.Company
             NAME.Text = App.User.UserName;
         }
 
+        /// <summary>
+        /// Shell hands the query back to Mainpage, not to this tab, when Filters returns: the tree
+        /// is reloaded here, the way the Company setter starts a load.
+        /// </summary>
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            ((WorkerDocManagementViewModel)BindingContext).IsBusy = true;
+        }
+
     }
 }
