@@ -293,7 +293,8 @@ namespace Phone
 
         private bool Pending()
         {
-            if (AsyncWatch.AnyPending())
+            // Work queued to the thread pool (async file reads, for one) has yet to come back.
+            if (AsyncWatch.AnyPending() || ThreadPool.PendingWorkItemCount > 0)
                 return true;
             lock (_gate)
             {
