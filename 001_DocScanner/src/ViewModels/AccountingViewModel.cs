@@ -11,7 +11,7 @@ using Xamarin.Forms.Xaml;
 namespace DocScanner.ViewModels
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    [QueryProperty(nameof(Rules), nameof(Rules))]
+    [QueryProperty(nameof(Company), nameof(Company))]
     public class AccountingViewModel : BaseViewModel
     {
         string _company;
@@ -70,8 +70,8 @@ namespace DocScanner.ViewModels
         /// </summary>
         public async Task GoToAs(string Company)
         {
-            // The permission check reads App.User.Rules, not the Rules property that the Shell
-            // query fills. A key missing from App.User.Rules throws instead of counting as denied.
+            // The permission check reads App.User.Rules, not the Rules property. A key missing from
+            // App.User.Rules throws instead of counting as denied.
             if (App.User.Rules["accounting.accounting-records"] == 1)
             {               
                 string ap_query = $"astatements?Company={Company}";

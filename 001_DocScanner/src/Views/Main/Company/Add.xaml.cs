@@ -41,13 +41,13 @@ namespace DocScanner.Views.Main.Company
             get => _pdfid;
             set
             {
-                if (_pdfid != null)
+                if (value != null)
                 {
                     _pdfid = Uri.UnescapeDataString(value);
                     if (int.TryParse(_pdfid, out int id))
                     {
                         _tempPdf = sql.GetPDFById(id);
-                        if (_tempPdf.FileName != null)
+                        if (_tempPdf?.FileName != null)
                         {
                             MainThread.BeginInvokeOnMainThread(() =>
                             {

@@ -12,14 +12,15 @@ namespace DocScanner.Views.Main.Company
     {
         int index;
         /// <summary>
-        /// Any index other than 1 is also written to the parent page's TabIndex.
+        /// Any index other than 1 is also written to the parent page's TabIndex once the page is
+        /// added to it.
         /// </summary>
         public DocumentManagement(int index)
         {
             InitializeComponent();
             this.index = index;
             if (index != 1)
-            { ((Mainpage)Parent).TabIndex = index; }
+            { PropertyChanged += (sender, e) => { if (e.PropertyName == nameof(Parent) && Parent is Mainpage mainpage) mainpage.TabIndex = index; }; }
         }
         /// <summary>
         /// Leaves index at 0 and never changes the parent's TabIndex.

@@ -336,9 +336,9 @@ namespace DocScanner.Views.Main.Company
 
                 }
                 else if (action.Equals(Properties.Resources.Picker)){
-                    if (await Permissions.CheckStatusAsync<Permissions.Camera>() != PermissionStatus.Granted)
+                    if (await Permissions.CheckStatusAsync<Permissions.StorageRead>() != PermissionStatus.Granted)
                     {
-                        if (await Permissions.RequestAsync<Permissions.Camera>() != PermissionStatus.Granted)
+                        if (await Permissions.RequestAsync<Permissions.StorageRead>() != PermissionStatus.Granted)
                         {
                             MainThread.BeginInvokeOnMainThread(() =>
                             {
