@@ -132,8 +132,8 @@ namespace DocScanner.ViewModels
                     if (response.Status.Equals("OK"))
                     {
                         // Companies are cleared before the null check, so an OK response with null
-                        // Data leaves the user with no companies.
-                        App.User.Companies = null;
+                        // Data leaves the user with an empty set of companies.
+                        App.User.Companies = new Dictionary<string, string>();
                         Companies.Clear();
                         if (response.Data != null)
                         {

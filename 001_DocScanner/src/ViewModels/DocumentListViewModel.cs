@@ -242,6 +242,7 @@ namespace DocScanner.ViewModels
                         { "Category", "GetCategoryDetailError" },
 
                     });
+                    await Shell.Current.DisplayAlert(Resources.Error, Resources.ConnectionError, Resources.OK);
                 }
                 finally
                 {

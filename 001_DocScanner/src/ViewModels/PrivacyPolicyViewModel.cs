@@ -47,7 +47,7 @@ namespace DocScanner.ViewModels
             try
             {
                 // Any failure here or in the response handling is reported under the
-                // "Accept-Privacy-Policy" category and shows no alert to the user.
+                // "Accept-Privacy-Policy" category and shown to the user as a connection error.
                 var responseMessage = await App.Service.GetRequest("/privacy-policy/accept");
                 var response = JsonConvert.DeserializeObject<ResponseWs<string>>(responseMessage);
                 if (response == null)
@@ -79,6 +79,7 @@ namespace DocScanner.ViewModels
                 {
                     {"Category", "Accept-Privacy-Policy"}
                 });
+                await Shell.Current.DisplayAlert(Resources.Error, Resources.ConnectionError, Resources.OK);
             }
             finally
             {

@@ -272,6 +272,10 @@ namespace DocScanner.Views.Main.Company
             catch (Exception e)
             {
                 Crashes.TrackError(e, new Dictionary<string, string> { { "Category", "ObtainTicketTypeError" } });
+                MainThread.BeginInvokeOnMainThread(async () =>
+                {
+                    await DisplayAlert(Properties.Resources.Error, Properties.Resources.ConnectionError, Properties.Resources.OK);
+                });
             }
         }
 

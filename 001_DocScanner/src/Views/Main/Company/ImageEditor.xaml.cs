@@ -47,8 +47,8 @@ namespace DocScanner.Views.Main.Company
                 Attach();
             }
             else{
-                DisplayAlert(Properties.Resources.Alert, Properties.Resources.CreatePDFDelete,Properties.Resources.OK);
-                Attach();
+                DisplayAlert(Properties.Resources.Alert, Properties.Resources.CreatePDFDelete,Properties.Resources.OK)
+                    .ContinueWith(t => MainThread.BeginInvokeOnMainThread(() => Attach()));
             }
 
         }
@@ -312,7 +312,7 @@ namespace DocScanner.Views.Main.Company
                         // readable after the source stream is gone.
                         foreach (var pickerResultFile in pickerResult.Files)
                         {
-                            var stream = await pickerResultFile.OpenReadAsync();
+                            using var stream = await pickerResultFile.OpenReadAsync();
                             var ms = new MemoryStream();
                             await stream.CopyToAsync(ms);
                             _images.Add(ms);
@@ -369,7 +369,7 @@ namespace DocScanner.Views.Main.Company
                         {
                             if (document.FileName != null)
                             {
-                                if (string.IsNullOrWhiteSpace(document.FileName) ||
+                                while (string.IsNullOrWhiteSpace(document.FileName) ||
                                     !regex.IsMatch(document.FileName))
                                 {
                                     // The suggested name combines the user id with the current
@@ -635,13 +635,14 @@ namespace DocScanner.Views.Main.Company
                 }
                 catch (Exception ex)
                 {
-                    // A file that fails to read is left out; the others are still saved.
+                    // A file that fails to read is left out; the others are still saved, and the user
+                    // is told that the preparation failed.
                     Console.WriteLine($"Error processing document {doc.FileName}: {ex.Message}");
                 }
             }
 
             // Guardar los documentos procesados en la base de datos
-            if (SaveDocumentsToDatabase(documentsToProcess))
+            if (SaveDocumentsToDatabase(documentsToProcess) && documentsToProcess.Count == selectedDocs.Count())
             {
                 await DisplayAlert(Properties.Resources.Correct,Properties.Resources.DocumentsPreparedSuccesfuly,Properties.Resources.OK);
             }
@@ -703,8 +704,8 @@ namespace DocScanner.Views.Main.Company
         private void Send_OnClicked(object sender, EventArgs e)
         {
             Attach();
-            this.AttachAndSend.IsVisible.Equals(true);
-            this.Add.IsVisible.Equals(false);
+            this.AttachAndSend.IsVisible = true;
+            this.Add.IsVisible = false;
         }
 
         /// <summary>

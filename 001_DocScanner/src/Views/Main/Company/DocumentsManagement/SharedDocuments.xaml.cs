@@ -17,6 +17,7 @@ namespace DocScanner.Views.Main.Company.DocumentsManagement {
 		public string Company {
 			get => _company;
 			set {
+				_company = System.Uri.UnescapeDataString(value);
 				((DocScanner.ViewModels.DocumentManagementViewModels.SharedDocumentsViewModel)BindingContext).Company = System.Uri.UnescapeDataString(value);
 				// The title lookup uses the company value as received, but SetWebView gets the
 				// unescaped value.
