@@ -18,7 +18,7 @@ namespace DocScanner.Views.Main.Company.DocumentsManagement {
 			get => _company;
 			set {
 				_company = System.Uri.UnescapeDataString(value);
-				((DocScanner.ViewModels.DocumentManagementViewModels.SharedDocumentsViewModel)BindingContext).Company = System.Uri.UnescapeDataString(value);
+				((DocScanner.ViewModels.DocumentManagementViewModels.SharedDocumentsViewModel)BindingContext).Company = _company;
 				// The title lookup uses the company value as received, but SetWebView gets the
 				// unescaped value.
 				Title = App.User.Companies[value];
