@@ -199,8 +199,7 @@ namespace DocScanner.ViewModels
         /// </summary>
         private bool CheckIsLoadOnDemandEnabled(object p)
         {
-            TreeViewLoadOnDemandCommandContext context = (TreeViewLoadOnDemandCommandContext)p;
-            return context.Item is Category;
+            return ((TreeViewLoadOnDemandCommandContext)p).Item is Category;
         }
 
         private async Task LoadOnDemandExecute(object p)
@@ -213,10 +212,10 @@ namespace DocScanner.ViewModels
                 {
                     // App.Filter is appended through its ToString. It has to produce its own
                     // "&key=value" pairs, because no separator is added here.
-                    string listDocs = await App.Service.GetRequest($"/documents/list?Company_id={Company}" +
+                    string responseMessage = await App.Service.GetRequest($"/documents/list?Company_id={Company}" +
                         $"&DocType={category.Id.ToString()}{App.Filter}", null);
 
-                    ResponseWs<ObservableRangeCollection<Document>> response = JsonConvert.DeserializeObject<ResponseWs<ObservableRangeCollection<Document>>>(listDocs);
+                    ResponseWs<ObservableRangeCollection<Document>> response = JsonConvert.DeserializeObject<ResponseWs<ObservableRangeCollection<Document>>>(responseMessage);
                     
                     if (response != null)
                     {
@@ -280,16 +279,14 @@ namespace DocScanner.ViewModels
                 return;
             }
 
-            string thisid = item.Id.ToString();
-
             try
             {
-                await Shell.Current.GoToAsync($"preview?Id={thisid}");
+                await Shell.Current.GoToAsync($"preview?Id={item.Id}");
             }
-            catch (Exception exe)
+            catch (Exception ex)
             {
                 // Navigation failed.
-                Crashes.TrackError(exe, new Dictionary<string, string>
+                Crashes.TrackError(ex, new Dictionary<string, string>
                 {
                     { "Category", "navigation" },
 

@@ -13,14 +13,14 @@ namespace DocScanner.ViewModels
 
         public ImageEditorViewModel()
 		{
-            GoBack = new AsyncCommand<string>(GBACK);
+            GoBack = new AsyncCommand<string>(NavigateBack);
         }
 
         /// <summary>
         /// param is appended right after "..", so "" goes back one page and "/x" goes back and then
         /// on to route x.
         /// </summary>
-        public async Task GBACK(string param = "")
+        public async Task NavigateBack(string param = "")
         {
             await Shell.Current.GoToAsync(".." + param);
         }

@@ -30,7 +30,6 @@ namespace DocScanner.ViewModels
                 // than sent empty.
                 WebUrl = App.User.MultisiteId != null ? String.Format(App.Service.RestUrlWebView, "/mobile/home?token=" + App.User.Token + "&multisite_code="+App.User.MultisiteId+"&Company_id=" + Company) :
                 String.Format(App.Service.RestUrlWebView, "/mobile/home?token=" + App.User.Token + "&Company_id=" + Company);
-                WebView webView = new WebView();
                 // Assigning the same string again leaves SetProperty without a change to raise,
                 // but IsBusy is set to true once more.
                 WebUrl = App.User.MultisiteId != null ? String.Format(App.Service.RestUrlWebView, "/mobile/home?token=" + App.User.Token + "&multisite_code="+App.User.MultisiteId+"&Company_id=" + Company) :

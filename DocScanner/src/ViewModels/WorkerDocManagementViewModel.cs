@@ -187,11 +187,9 @@ namespace DocScanner.ViewModels
             if (e.Item == null || e.Item.GetType() == typeof(Category) || !(e.Item is Document doc))
                 return;
 
-            var param = doc.Id.ToString();
-            
             try
             {
-                await Shell.Current.GoToAsync($"preview?Id={param}");
+                await Shell.Current.GoToAsync($"preview?Id={doc.Id}");
             }
             catch (Exception ex)
             {
