@@ -54,7 +54,7 @@ namespace DocScanner.Views.Main.Company
                                 PdfId = _tempPdf.FileName;
                                 _documentListViewModel.PDF = _pdfid; 
                                 isPDF = true;
-                                idlabel.IsVisible = false;
+                                ViewPDF.IsVisible = false;
                             });
                                                          
                           
@@ -62,7 +62,7 @@ namespace DocScanner.Views.Main.Company
                         }
                         else
                         {
-                            idlabel.IsVisible = idlabel.IsVisible = false;
+                            ViewPDF.IsVisible = false;
                         }
 
 
@@ -116,7 +116,7 @@ namespace DocScanner.Views.Main.Company
                 if (_tempPdf != null)
                 {
 
-                    idlabel.IsVisible = true;
+                    ViewPDF.IsVisible = true;
                     PDFIndicator.IsVisible = true;
                     AttachAndSend.IsVisible = true;
                 }
@@ -348,7 +348,7 @@ namespace DocScanner.Views.Main.Company
             if (pdfaux == null)
             {
                 DisplayAlert(DocScanner.Properties.Resources.Alert, DocScanner.Properties.Resources.NoPDF, DocScanner.Properties.Resources.OK);
-                idlabel.IsVisible = false;
+                ViewPDF.IsVisible = false;
                 PDFIndicator.IsVisible = false;
                 AttachAndSend.IsVisible = false;
                 
@@ -465,7 +465,7 @@ namespace DocScanner.Views.Main.Company
                                 sql.DeleteAllPDFs();
                            
                                 AttachAndSend.IsVisible = false;
-                                idlabel.IsVisible = false;
+                                ViewPDF.IsVisible = false;
                             }
 
                            
@@ -542,11 +542,11 @@ namespace DocScanner.Views.Main.Company
 
                 string selected = YearPicker.SelectedItem.ToString();
 
-                var isFreelance = Company;
+                var company = Company;
                 // The activity picker appears only for companies flagged as freelance that also
                 // have activities.
-                if (App.User.Freelance.ContainsKey(isFreelance) && App.User.Freelance[isFreelance] &&
-                    App.User.Activities.ContainsKey(isFreelance))
+                if (App.User.Freelance.ContainsKey(company) && App.User.Freelance[company] &&
+                    App.User.Activities.ContainsKey(company))
                 {
 
 
@@ -554,20 +554,20 @@ namespace DocScanner.Views.Main.Company
                     MainThread.BeginInvokeOnMainThread(() =>
                     {
                         ActivityPicker.ItemsSource =
-                                            App.User.Activities[isFreelance].Where(a => a.year == selected)
+                                            App.User.Activities[company].Where(a => a.year == selected)
                                                 .Select(a => a.name).ToArray();
                        
 
 
                         ActivityPickerLabel.IsVisible = ActivityPicker.IsVisible = true;
-                        if (App.User.Activities[isFreelance].Count(i => i.year == selected) == 1)
+                        if (App.User.Activities[company].Count(i => i.year == selected) == 1)
                         {
 
                             ActivityPicker.SelectedIndex = 1;
                         }
                         // When the chosen year has no activities, the picker is hidden again, so
                         // Send does not require one.
-                        if (App.User.Activities[isFreelance].Where(i => i.year == selected).Count() == 0)
+                        if (App.User.Activities[company].Where(i => i.year == selected).Count() == 0)
                         {
 
                             ActivityPickerLabel.IsVisible = ActivityPicker.IsVisible = false;
@@ -621,14 +621,14 @@ namespace DocScanner.Views.Main.Company
             });
         }
 
-        private void Idlabel_OnClicked(object sender, EventArgs e)
+        private void ViewPDF_OnClicked(object sender, EventArgs e)
         {
             pdfaux = sql.GetPDFById(1);
 
             if (pdfaux == null)
             {
                 DisplayAlert(DocScanner.Properties.Resources.Alert, DocScanner.Properties.Resources.NoPDF, DocScanner.Properties.Resources.OK);
-                idlabel.IsVisible = false;
+                ViewPDF.IsVisible = false;
                 PDFIndicator.IsVisible = false;
                 AttachAndSend.IsVisible = false;
 
@@ -656,7 +656,7 @@ namespace DocScanner.Views.Main.Company
         { 
             // Shows the view and send buttons once Add is tapped. The bound ImageEditor command
             // runs alongside this handler.
-            idlabel.IsVisible = true; 
+            ViewPDF.IsVisible = true; 
             AttachAndSend.IsVisible = true;
         }
     }

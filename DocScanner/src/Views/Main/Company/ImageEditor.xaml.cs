@@ -75,16 +75,16 @@ namespace DocScanner.Views.Main.Company
                     // Position is reset because the same stream may already have been read by an
                     // earlier load.
                     imageStream.Position = 0;
-                    ImageEditor2.Source = ImageSource.FromStream(() =>
+                    Editor.Source = ImageSource.FromStream(() =>
                     {
                         // Each call to the factory copies the whole stream into a fresh
                         // MemoryStream, so the editor never reads or disposes the shared stream
                         // itself.
                         return new MemoryStream(ReadStreamToEnd(imageStream));
                     });
-                    ImageEditor2.IsVisible = ImageEditorToolbar.IsVisible = true;
+                    Editor.IsVisible = ImageEditorToolbar.IsVisible = true;
                     // The save button appears only when the original, unedited image is shown.
-                    AttachAndSend.IsVisible = croppedImage != null ? false : true;
+                    Save.IsVisible = croppedImage != null ? false : true;
                 });
              
             
@@ -183,8 +183,8 @@ namespace DocScanner.Views.Main.Company
                     cameraStatus = await Permissions.RequestAsync<Permissions.Camera>();
                 }
                 var action = "";
-                if (withFilePicker)action = await (Shell.Current).DisplayActionSheet(Properties.Resources.Source, Properties.Resources.Cancel, null, Properties.Resources.TakePhoto,Properties.Resources.Picker, Properties.Resources.LibraryPhoto);
-                else action = await (Shell.Current).DisplayActionSheet(Properties.Resources.Source, Properties.Resources.Cancel, null, Properties.Resources.TakePhoto, Properties.Resources.LibraryPhoto);
+                if (withFilePicker)action = await Shell.Current.DisplayActionSheet(Properties.Resources.Source, Properties.Resources.Cancel, null, Properties.Resources.TakePhoto,Properties.Resources.Picker, Properties.Resources.LibraryPhoto);
+                else action = await Shell.Current.DisplayActionSheet(Properties.Resources.Source, Properties.Resources.Cancel, null, Properties.Resources.TakePhoto, Properties.Resources.LibraryPhoto);
                 // Cancelling, or dismissing the sheet, leaves the page when no image has been
                 // loaded yet; otherwise the current image stays in the editor.
                 if(action==null || action.Equals(Properties.Resources.Cancel)){
@@ -218,7 +218,7 @@ namespace DocScanner.Views.Main.Company
                             // re-enable the button and stop.
                             if (!Device.RuntimePlatform.Equals(DevicePlatform.iOS.ToString()))
                             {
-                                MainThread.BeginInvokeOnMainThread(() => AttachAndSend.IsEnabled = true);
+                                MainThread.BeginInvokeOnMainThread(() => Save.IsEnabled = true);
                                 return;
                             }
                             if (await DisplayAlert(Properties.Resources.Alert, Properties.Resources.RequiredPermission, Properties.Resources.OK, Properties.Resources.Cancel))
@@ -229,7 +229,7 @@ namespace DocScanner.Views.Main.Company
                                 });
                             }
                                 
-                            MainThread.BeginInvokeOnMainThread(() => AttachAndSend.IsEnabled = true);
+                            MainThread.BeginInvokeOnMainThread(() => Save.IsEnabled = true);
                             return;
                         }
                     }
@@ -266,7 +266,7 @@ namespace DocScanner.Views.Main.Company
                     {
                         MainThread.BeginInvokeOnMainThread(async () =>
                         {
-                            AttachAndSend.IsEnabled = true;
+                            Save.IsEnabled = true;
                             await DisplayAlert(Properties.Resources.Error, Properties.Resources.CameraError,Properties.Resources.OK);
                         });
                     }
@@ -280,7 +280,7 @@ namespace DocScanner.Views.Main.Company
                         {
                             if (!Device.RuntimePlatform.Equals(DevicePlatform.iOS.ToString()))
                             {
-                                MainThread.BeginInvokeOnMainThread(() => AttachAndSend.IsEnabled = true);
+                                MainThread.BeginInvokeOnMainThread(() => Save.IsEnabled = true);
                                 return;
                             }
                             MainThread.BeginInvokeOnMainThread(async () =>
@@ -289,7 +289,7 @@ namespace DocScanner.Views.Main.Company
                                 {
                                     await Launcher.TryOpenAsync("app-settings:");
                                 }
-                                AttachAndSend.IsEnabled = true;
+                                Save.IsEnabled = true;
                             });
                             return;
                         }
@@ -323,10 +323,10 @@ namespace DocScanner.Views.Main.Company
                         MainThread.BeginInvokeOnMainThread(() =>
                         {
                             var imageSourceLoader = _originalImage;
-                            ImageEditor2.Source = ImageSource.FromStream(() => imageSourceLoader);
-                            AttachAndSend.IsVisible = true;
-                            this.Add.IsVisible = true;
-                            ImageEditor2.IsVisible = ImageEditorToolbar.IsVisible = true;
+                            Editor.Source = ImageSource.FromStream(() => imageSourceLoader);
+                            Save.IsVisible = true;
+                            NewPicture.IsVisible = true;
+                            Editor.IsVisible = ImageEditorToolbar.IsVisible = true;
                             // The original image is cleared so a later cancel treats the page as
                             // having no image loaded.
                             _originalImage = null;
@@ -342,7 +342,7 @@ namespace DocScanner.Views.Main.Company
                         {
                             MainThread.BeginInvokeOnMainThread(() =>
                             {
-                                AttachAndSend.IsEnabled = true;
+                                Save.IsEnabled = true;
                                 DisplayAlert(Properties.Resources.Error, Properties.Resources.RequiredPermission,Properties.Resources.OK);
                                 Shell.Current.GoToAsync("..");
                             });
@@ -374,7 +374,7 @@ namespace DocScanner.Views.Main.Company
                                 {
                                     // The suggested name combines the user id with the current
                                     // time, for example User7-05-03-2024_02-15-30.
-                                    document.FileName = await (Shell.Current).DisplayPromptAsync(Title ?? "", body,Properties.Resources.OK, Properties.Resources.Cancel, null, 120, Keyboard.Default, $"User{App.User.Id.ToString()}-{DateTime.Now:dd-MM-yyyy_hh-mm-ss}");
+                                    document.FileName = await Shell.Current.DisplayPromptAsync(Title ?? "", body,Properties.Resources.OK, Properties.Resources.Cancel, null, 120, Keyboard.Default, $"User{App.User.Id.ToString()}-{DateTime.Now:dd-MM-yyyy_hh-mm-ss}");
                                 
                                     if (document.FileName != null){
                                         if (string.IsNullOrWhiteSpace(document.FileName) ||
@@ -392,15 +392,15 @@ namespace DocScanner.Views.Main.Company
                             }
                         }
                         await PrepareAndSaveSelectedDocuments(_documents);
-                        MainThread.BeginInvokeOnMainThread(() => AttachAndSend.IsEnabled = true);
+                        MainThread.BeginInvokeOnMainThread(() => Save.IsEnabled = true);
                         return;
                     }
                 }
-                AttachAndSend.IsEnabled = true;
-                this.AttachAndSend.IsVisible = true;
-                this.Add.IsVisible = true;
+                Save.IsEnabled = true;
+                this.Save.IsVisible = true;
+                NewPicture.IsVisible = true;
 
-                MainThread.BeginInvokeOnMainThread(() => AttachAndSend.IsEnabled = true);
+                MainThread.BeginInvokeOnMainThread(() => Save.IsEnabled = true);
 
 
             }
@@ -425,12 +425,12 @@ namespace DocScanner.Views.Main.Company
             {
                 const string pattern = "^[\\w\\-.€ ]+$";
                 var regex = new Regex(pattern);
-                var Title = Properties.Resources.PDFNameRequestTitle;
+                var promptTitle = Properties.Resources.PDFNameRequestTitle;
                 var body = Properties.Resources.PDFNameRequest;
                 string filename;
                 // The prompt repeats until a valid name is entered or the user cancels.
                 do{
-                    filename = await (Shell.Current).DisplayPromptAsync(Title ?? "", body,Properties.Resources.OK,Properties.Resources.Cancel, null, 120, Keyboard.Default, $"User{App.User.Id.ToString()}-{DateTime.Now:dd-MM-yyyy_hh-mm-ss}");
+                    filename = await Shell.Current.DisplayPromptAsync(promptTitle ?? "", body,Properties.Resources.OK,Properties.Resources.Cancel, null, 120, Keyboard.Default, $"User{App.User.Id.ToString()}-{DateTime.Now:dd-MM-yyyy_hh-mm-ss}");
                     if (filename != null){
                         if (string.IsNullOrWhiteSpace(filename) ||
                             !regex.IsMatch(filename)){
@@ -445,7 +445,7 @@ namespace DocScanner.Views.Main.Company
                 if (filename == null){
                     MainThread.BeginInvokeOnMainThread(() =>
                     {
-                        AttachAndSend.IsEnabled = true;
+                        Save.IsEnabled = true;
                         _images.Remove(_images.Last());
                     });
                     return;
@@ -562,7 +562,7 @@ namespace DocScanner.Views.Main.Company
 
                     DisplayAlert(Properties.Resources.Error, ex.Message,Properties.Resources.OK);
 
-                    AttachAndSend.IsEnabled = true;
+                    Save.IsEnabled = true;
                 });
                 return;
             }
@@ -675,13 +675,13 @@ namespace DocScanner.Views.Main.Company
         private async void Done_OnClicked(object sender, EventArgs e)
         {
             MainThread.BeginInvokeOnMainThread(() => {
-                AttachAndSend.IsEnabled = false;
+                Save.IsEnabled = false;
             });
             // Obtener la imagen editada del RadImageEditor
             MemoryStream editedImageStream = new MemoryStream();
             // The edited image is exported as JPEG at quality 0.9 into a new stream that joins the
             // page list.
-            await ImageEditor2.SaveAsync(editedImageStream, ImageFormat.Jpeg, 0.9);
+            await Editor.SaveAsync(editedImageStream, ImageFormat.Jpeg, 0.9);
 
             // Reiniciar la posición del stream
             editedImageStream.Position = 0;
@@ -701,11 +701,11 @@ namespace DocScanner.Views.Main.Company
         }
 
 
-        private void Send_OnClicked(object sender, EventArgs e)
+        private void NewPicture_OnClicked(object sender, EventArgs e)
         {
             Attach();
-            this.AttachAndSend.IsVisible = true;
-            this.Add.IsVisible = false;
+            this.Save.IsVisible = true;
+            NewPicture.IsVisible = false;
         }
 
         /// <summary>
