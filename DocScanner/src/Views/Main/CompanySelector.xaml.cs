@@ -16,7 +16,7 @@ namespace DocScanner.Views.Main
             // IsBusy feeds the RefreshView; only "true" in any case turns it on, and null turns it
             // off.
             set {
-                ((CompanySelectorViewModel)BindingContext).IsBusy = value != null ? value.Equals("true", StringComparison.CurrentCultureIgnoreCase) : false;
+                ((CompanySelectorViewModel)BindingContext).IsBusy = value != null && value.Equals("true", StringComparison.CurrentCultureIgnoreCase);
             }
         }
         public string Rol {

@@ -3,8 +3,8 @@ using Xamarin.Forms.Xaml;
 
 namespace DocScanner.Views.Main
 {
-	[global::Xamarin.Forms.Xaml.XamlCompilation (global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
-	public partial class PrivacyPolicy : global::Xamarin.Forms.ContentPage
+	[XamlCompilation(XamlCompilationOptions.Compile)]
+	public partial class PrivacyPolicy : ContentPage
 	{
 		public PrivacyPolicy ()
 		{

@@ -37,7 +37,7 @@ namespace DocScanner.Views.Main.Company.Accountings {
         {
             if (e.Url.Contains("download"))
             {
-                Device.OpenUri(new Uri((e.Url)));
+                Device.OpenUri(new Uri(e.Url));
                 e.Cancel = true;
             }
         }
@@ -53,8 +53,8 @@ namespace DocScanner.Views.Main.Company.Accountings {
         /// </summary>
         private async void WebView_OnNavigated(object sender, WebNavigatedEventArgs e)
         {
-            string outerHTML = await (sender as Xamarin.Forms.WebView).EvaluateJavaScriptAsync("document.body.innerHTML");
-            if (outerHTML == "Forbidden")
+            string html = await (sender as Xamarin.Forms.WebView).EvaluateJavaScriptAsync("document.body.innerHTML");
+            if (html == "Forbidden")
             {
                 DisplayAlert(Properties.Resources.Alert, Properties.Resources.SessionExpired, Properties.Resources.OK);
                 Shell.Current.GoToAsync("//login");
@@ -67,8 +67,8 @@ namespace DocScanner.Views.Main.Company.Accountings {
         /// </summary>
         private void SetWebView(string company)
         {
-            string baseUrl = "/mobile/accounting/accounting-records";
-            string url = string.Format(App.Service.RestUrlWebView, baseUrl);
+            string path = "/mobile/accounting/accounting-records";
+            string url = string.Format(App.Service.RestUrlWebView, path);
         }
     }
 }

@@ -1,23 +1,22 @@
-#pragma warning disable 108
-#pragma warning disable 114
-
 using DocScanner.Utils;
+using DocScanner.ViewModels.DocumentManagementViewModels;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 
 namespace DocScanner.Views.Main.Company.DocumentsManagement {
-	[global::Xamarin.Forms.Xaml.XamlCompilationAttribute(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
-	[global::Xamarin.Forms.QueryPropertyAttribute("Company", "Company")]
-	public partial class OfficialModels : global::Xamarin.Forms.ContentPage {
+	[XamlCompilation(XamlCompilationOptions.Compile)]
+	[QueryProperty("Company", "Company")]
+	public partial class OfficialModels : ContentPage {
 		
 		/// <summary>
 		/// Page for the company's official form templates, opened through Shell with a "Company"
 		/// query parameter.
 		/// </summary>
-		private DocScanner.Utils.WebViewConfig _webviewconfig;
+		private WebViewConfig _webviewconfig;
 		
 		public string Company {
 			set {
-				((DocScanner.ViewModels.DocumentManagementViewModels.OfficialModelsViewModel)BindingContext).Company = System.Uri.UnescapeDataString(value);
+				((OfficialModelsViewModel)BindingContext).Company = System.Uri.UnescapeDataString(value);
 				Title = App.User.Companies[value];
 				SetWebView(value);
 			}
@@ -29,7 +28,7 @@ namespace DocScanner.Views.Main.Company.DocumentsManagement {
 		/// on the current page.
 		/// </summary>
 		protected void webOnNavigating(object sender, WebNavigatingEventArgs e) {
-			if (e.Url.Contains(("download"))){
+			if (e.Url.Contains("download")){
 				Device.OpenUri(new System.Uri(e.Url));
 				e.Cancel = true;
 			}

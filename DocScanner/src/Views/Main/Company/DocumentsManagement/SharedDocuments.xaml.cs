@@ -1,24 +1,24 @@
-#pragma warning disable 108
-#pragma warning disable 114
-
+using DocScanner.Utils;
+using DocScanner.ViewModels.DocumentManagementViewModels;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 
 namespace DocScanner.Views.Main.Company.DocumentsManagement {
-	[global::Xamarin.Forms.Xaml.XamlCompilationAttribute(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
-	[global::Xamarin.Forms.QueryPropertyAttribute("Company", "Company")]
-	public partial class SharedDocuments : global::Xamarin.Forms.ContentPage {
+	[XamlCompilation(XamlCompilationOptions.Compile)]
+	[QueryProperty("Company", "Company")]
+	public partial class SharedDocuments : ContentPage {
         /// <summary>
         /// Page for the company's shared folders, opened through Shell with a "Company" query
         /// parameter.
         /// </summary>
         string _company;
-		private DocScanner.Utils.WebViewConfig _webviewconfig;
+		private WebViewConfig _webviewconfig;
 		
 		public string Company {
 			get => _company;
 			set {
 				_company = System.Uri.UnescapeDataString(value);
-				((DocScanner.ViewModels.DocumentManagementViewModels.SharedDocumentsViewModel)BindingContext).Company = _company;
+				((SharedDocumentsViewModel)BindingContext).Company = _company;
 				// The title lookup uses the company value as received, but SetWebView gets the
 				// unescaped value.
 				Title = App.User.Companies[value];
@@ -31,7 +31,7 @@ namespace DocScanner.Views.Main.Company.DocumentsManagement {
 		/// on the current page.
 		/// </summary>
 		protected void webOnNavigating(object sender, WebNavigatingEventArgs e) {
-			if (e.Url.Contains(("download"))){
+			if (e.Url.Contains("download")){
 				Device.OpenUri(new System.Uri(e.Url));
 				e.Cancel = true;
 			}
@@ -42,7 +42,7 @@ namespace DocScanner.Views.Main.Company.DocumentsManagement {
 
 		private async void WebView_OnNavigated(object sender, WebNavigatedEventArgs e)
 		{
-			var webView = (sender as global::Xamarin.Forms.WebView);
+			var webView = (sender as WebView);
 			var html = await webView.EvaluateJavaScriptAsync("document.body.innerHTML");
 			// Only an exact body text of "Forbidden" counts as an expired session. Any other page
 			// content is left as is.

@@ -1,22 +1,22 @@
-#pragma warning disable 108
-#pragma warning disable 114
-
+using DocScanner.Utils;
+using DocScanner.ViewModels.DocumentManagementViewModels;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 
 namespace DocScanner.Views.Main.Company.DocumentsManagement {
-	[global::Xamarin.Forms.Xaml.XamlCompilationAttribute(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
-	[global::Xamarin.Forms.QueryPropertyAttribute("Company", "Company")]
-	public partial class SocialSecurity : global::Xamarin.Forms.ContentPage {
+	[XamlCompilation(XamlCompilationOptions.Compile)]
+	[QueryProperty("Company", "Company")]
+	public partial class SocialSecurity : ContentPage {
 		
 		/// <summary>
 		/// Page for the company's social-security filings, opened through Shell with a "Company"
 		/// query parameter.
 		/// </summary>
-		private DocScanner.Utils.WebViewConfig _webviewconfig;
+		private WebViewConfig _webviewconfig;
 		
 		public string Company {
 			set {
-				((DocScanner.ViewModels.DocumentManagementViewModels.SocialSecurityViewModel)BindingContext).Company = System.Uri.UnescapeDataString(value);
+				((SocialSecurityViewModel)BindingContext).Company = System.Uri.UnescapeDataString(value);
 				// The lookup key is the company value as received, not the unescaped one.
 				Title = App.User.Companies[value];
 				SetWebView(value);
@@ -29,7 +29,7 @@ namespace DocScanner.Views.Main.Company.DocumentsManagement {
 		/// on the current page.
 		/// </summary>
 		protected void webOnNavigating(object sender, WebNavigatingEventArgs e) {
-			if (e.Url.Contains(("download"))){
+			if (e.Url.Contains("download")){
 				Device.OpenUri(new System.Uri(e.Url));
 				e.Cancel = true;
 			}
@@ -40,7 +40,7 @@ namespace DocScanner.Views.Main.Company.DocumentsManagement {
 
 		private async void WebView_OnNavigated(object sender, WebNavigatedEventArgs e)
 		{
-			var webView = (sender as global::Xamarin.Forms.WebView);
+			var webView = (sender as WebView);
 			var html = await webView.EvaluateJavaScriptAsync("document.body.innerHTML");
 			// Only an exact body text of "Forbidden" counts as an expired session.
 			if (html == "Forbidden")

@@ -46,8 +46,8 @@ namespace DocScanner.Views.Main.Company.Labors
 
         async void WebView_OnNavigated(object sender, WebNavigatedEventArgs e)
         {
-            var WebView = (sender as CustomWebView);
-            var result = await WebView.EvaluateJavaScriptAsync("document.body.innerHTML");
+            var webView = (sender as CustomWebView);
+            var result = await webView.EvaluateJavaScriptAsync("document.body.innerHTML");
 
             // Only a body that is exactly "Forbidden" counts as an expired session. The alert is
             // not awaited, so navigation to login starts while it is still showing.
@@ -60,8 +60,8 @@ namespace DocScanner.Views.Main.Company.Labors
 
         private void SetWebView(string company)
         {
-            string controller = $"/mobile/labor/payslips";
-            string htmlSource = string.Format(App.Service.RestUrlWebView, controller);
+            string path = $"/mobile/labor/payslips";
+            string url = string.Format(App.Service.RestUrlWebView, path);
         }
     }
 }

@@ -43,8 +43,8 @@ namespace DocScanner.Views.Main.Company.Labors
 
         async void WebView_OnNavigated(object sender, WebNavigatedEventArgs e)
         {
-            var WebView = (sender as CustomWebView);
-            var result = await WebView.EvaluateJavaScriptAsync("document.body.innerHTML");
+            var webView = (sender as CustomWebView);
+            var result = await webView.EvaluateJavaScriptAsync("document.body.innerHTML");
 
             // The whole body must equal "Forbidden". The alert is not awaited, so the route to
             // login begins at once.
@@ -57,8 +57,8 @@ namespace DocScanner.Views.Main.Company.Labors
 
         private void SetWebView(string company)
         {
-            string controller = $"/mobile/labor/scorecard";
-            string htmlSource = string.Format(App.Service.RestUrlWebView, controller);
+            string path = $"/mobile/labor/scorecard";
+            string url = string.Format(App.Service.RestUrlWebView, path);
         }
 
     }

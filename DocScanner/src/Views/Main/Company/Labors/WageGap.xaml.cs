@@ -44,8 +44,8 @@ namespace DocScanner.Views.Main.Company.Labors
 
         async void WebView_OnNavigated(object sender, WebNavigatedEventArgs e)
         {
-            var WebView = (sender as CustomWebView);
-            var result = await WebView.EvaluateJavaScriptAsync("document.body.innerHTML");
+            var webView = (sender as CustomWebView);
+            var result = await webView.EvaluateJavaScriptAsync("document.body.innerHTML");
 
             // An exact "Forbidden" body means the session expired. The unawaited alert does not
             // delay the switch to login.
@@ -58,8 +58,8 @@ namespace DocScanner.Views.Main.Company.Labors
 
         private void SetWebView(string company)
         {
-            string controller = $"/mobile/labor/wage-gap";
-            string htmlSource = string.Format(App.Service.RestUrlWebView, controller);
+            string path = $"/mobile/labor/wage-gap";
+            string url = string.Format(App.Service.RestUrlWebView, path);
         }
     }
 }

@@ -16,10 +16,10 @@ namespace DocScanner.Views.Main.Company.Accountings.InvoiceBookContent
 		{
 			set
 			{
-				var selfViewModel = BindingContext as PurchaseInvoicesViewModel;
+				var viewModel = BindingContext as PurchaseInvoicesViewModel;
 				// The view model gets the unescaped company value, but the Companies lookup on the
 				// next line uses the raw query value as its key.
-				selfViewModel.Company = Uri.UnescapeDataString(value);
+				viewModel.Company = Uri.UnescapeDataString(value);
 				Title = App.User.Companies[value];
 				SetWebView(value);
 			}

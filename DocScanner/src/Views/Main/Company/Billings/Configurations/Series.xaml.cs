@@ -40,7 +40,7 @@ namespace DocScanner.Views.Main.Company.Billings.Configurations
         {
             if (e.Url.Contains("download"))
             {
-                Device.OpenUri(new Uri((e.Url)));
+                Device.OpenUri(new Uri(e.Url));
                 e.Cancel = true;
             }
         }
@@ -55,8 +55,8 @@ namespace DocScanner.Views.Main.Company.Billings.Configurations
         /// </summary>
         private async void WebView_OnNavigated(object sender, WebNavigatedEventArgs e)
         {
-            string outerHTML = await (sender as Xamarin.Forms.WebView).EvaluateJavaScriptAsync("document.body.innerHTML");
-            if (outerHTML == "Forbidden")
+            string html = await (sender as Xamarin.Forms.WebView).EvaluateJavaScriptAsync("document.body.innerHTML");
+            if (html == "Forbidden")
             {
                 DisplayAlert(Properties.Resources.Alert, Properties.Resources.SessionExpired, Properties.Resources.OK);
                 Shell.Current.GoToAsync("//login");
@@ -69,8 +69,8 @@ namespace DocScanner.Views.Main.Company.Billings.Configurations
         /// </summary>
         private void SetWebView(string company)
         {
-            string baseUrl = "/mobile/billing/configuration/series";
-            string url = string.Format(App.Service.RestUrlWebView, baseUrl);
+            string path = "/mobile/billing/configuration/series";
+            string url = string.Format(App.Service.RestUrlWebView, path);
         }
     }
 }
