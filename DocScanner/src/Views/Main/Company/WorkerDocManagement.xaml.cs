@@ -25,7 +25,7 @@ namespace DocScanner.Views.Main.Company
             Company = company;
 
             // Shows the signed-in user's name in the toolbar.
-            NAME.Text = App.User.UserName;
+            UserName.Text = App.User.UserName;
         }
 
         /// <summary>
